@@ -13,8 +13,9 @@ namespace CalibrateLib
         private Mat m;
         public float[,] FindOriginalPoints(Image<Bgr, byte> image, int[] area)
         {
-            Image<Gray, byte> grayImg = image.Convert<Gray, byte>();
-            Image<Gray, byte> threImg = grayImg.CopyBlank();
+            // Both images hold native buffers, so they are released when the method returns.
+            using Image<Gray, byte> grayImg = image.Convert<Gray, byte>();
+            using Image<Gray, byte> threImg = grayImg.CopyBlank();
             // Pixels above 128 become 255 and the rest become 0, so the pattern tests below only
             // need to compare against 0 and 255.
             CvInvoke.Threshold(grayImg, threImg, 128, 255, Emgu.CV.CvEnum.ThresholdType.Binary);

@@ -25,7 +25,7 @@ namespace Emgu.CV
         public OpenCvSharp.Mat Native { get; }
     }
 
-    public class Image<TColor, TDepth> : IOutputArray
+    public class Image<TColor, TDepth> : IOutputArray, System.IDisposable
         where TColor : struct, Structure.IColor
         where TDepth : new()
     {
@@ -54,6 +54,12 @@ namespace Emgu.CV
             Image<TOtherColor, TOtherDepth> result = new Image<TOtherColor, TOtherDepth>(Width, Height);
             OpenCvSharp.Cv2.CvtColor(Native, result.Native, OpenCvSharp.ColorConversionCodes.BGR2GRAY);
             return result;
+        }
+
+        // Releases the OpenCV matrix and with it the pin on Data.
+        public void Dispose()
+        {
+            Native.Dispose();
         }
     }
 
