@@ -63,9 +63,7 @@ namespace CalibrateLib
             }
             // Row order is top-left, top-right, bottom-left, bottom-right; FindExpectedPoints uses
             // the same order, and Transform pairs the two arrays row by row.
-            float[,] points = new float[,] { { leftUpPoint[0], leftUpPoint[1] }, { rightUpPoint[0], rightUpPoint[1] }, { leftDownPoint[0], leftDownPoint[1] }, { rightLowPoint[0], rightLowPoint[1] } };
-
-            return points;
+            return new float[,] { { leftUpPoint[0], leftUpPoint[1] }, { rightUpPoint[0], rightUpPoint[1] }, { leftDownPoint[0], leftDownPoint[1] }, { rightLowPoint[0], rightLowPoint[1] } };
         }
 
         public float[,] FindExpectedPoints(int imageWidth, int imageHeight, float total_width, float screen_width, float screen_height)
@@ -83,8 +81,7 @@ namespace CalibrateLib
             float expectedUpY = (imageHeight - Re_Height) / 2;
             float expectedLowY = expectedUpY + Re_Height;
 
-            float[,] points = new float[,] { { expectedLeftX, expectedUpY }, { expectedRightX, expectedUpY }, { expectedLeftX, expectedLowY }, { expectedRightX, expectedLowY } };
-            return points;
+            return new float[,] { { expectedLeftX, expectedUpY }, { expectedRightX, expectedUpY }, { expectedLeftX, expectedLowY }, { expectedRightX, expectedLowY } };
         }
 
         public Image<Bgr, byte> Transform(Image<Bgr, byte> image, float[,] original_points, float[,] expected_points)
